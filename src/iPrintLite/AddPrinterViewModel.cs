@@ -5,13 +5,9 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using System.Windows.Data;
-using iPrint.Configuration;
 using iPrint.Localization;
-using iPrint.Navigation;
 using iPrint.Net;
 using iPrint.Print.Ipp;
-using iPrintCommon;
-using PubSub;
 using Resources = iPrint.Localization.Resources;
 
 #endregion
@@ -187,7 +183,7 @@ namespace iPrintLite
             }
 
             // Only a server whose printer request reports success is added to the recent list.
-            if (LastStatus.Status == iStatus.Success)
+            if (LastStatus.Status == iStatus.SUCCESS)
             {
                 int i = 0, index = -1;
                 foreach (String server in _serverItems)

@@ -3,7 +3,6 @@ using iPrint.Logging;
 using iPrint.Net;
 using iPrint.Print;
 using iPrint.Print.Ipp;
-using iPrintLite.Commands;
 using iPrint.Localization;
 using Microsoft.Win32;
 using System;
@@ -472,7 +471,7 @@ namespace iPrintLite
                     printOption.PaperSize = iPrintServerPrintOptions.MediaType.Convert<UIPrintPaperSize>();
                     // The server gives only a landscape flag, so orientation is always one of
                     // these two values.
-                    printOption.PageOrientation = iPrintServerPrintOptions.LandscapeMode ? PrintPageOrientation.PrintPageOrientation_Landscape.Convert<UIPrintPageOrientation>() : PrintPageOrientation.PrintPageOrientation_Portrait.Convert<UIPrintPageOrientation>();
+                    printOption.PageOrientation = iPrintServerPrintOptions.LandscapeMode ? PrintPageOrientation.PRINT_PAGE_ORIENTATION_LANDSCAPE.Convert<UIPrintPageOrientation>() : PrintPageOrientation.PRINT_PAGE_ORIENTATION_PORTRAIT.Convert<UIPrintPageOrientation>();
                     printOption.BothSidedPrint = iPrintServerPrintOptions.Duplex;
                     printOption.ColorPrint = iPrintServerPrintOptions.Color;
                 }
@@ -565,9 +564,9 @@ namespace iPrintLite
 
                     LastStatus = await iPrint_communicator.PrintToPrinter(ippPrinter, ippPrintJob);
 
-                    // The cast applies to Length before dividing, and integer division truncates.
-                    // For example, 3000 gives 2, and anything under 1024 gives 0.
-                    Int32 nDocSize = (Int32)printDoc.DocumentSize.Length / 1024;
+                    // The file's size in bytes, in whole KB: integer division truncates, so 3000
+                    // gives 2, and anything under 1024 gives 0.
+                    Int32 nDocSize = (Int32)(printDoc.Length / 1024);
                     if (LastStatus.Result == iResult.SUCCESS)
                     {
                         Logger.Info("PrintJob() : Job submitted successfully to printer - {0} JobId: {1}", 

@@ -71,6 +71,7 @@ namespace iPrintLite
 
         private void tbxPassword_PasswordChanged(object sender, RoutedEventArgs e)
         {
+            _viewModel.Password = tbxPassword.Password;
         }
 
         private void LoginDlg_KeyDown(object sender, KeyEventArgs e)

@@ -1,3 +1,4 @@
+using iPrint.Localization;
 using iPrint.Print;
 using System;
 using System.Linq;

@@ -6,7 +6,6 @@ using System.Media;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
-using iPrint.Common;
 using iPrint.Net;
 using iPrint.Print;
 using iPrint.Print.Ipp;
@@ -95,6 +94,8 @@ namespace iPrintLite
                 if (_selectedPrinter != null)
                 {
                     _selectedPrinter.BeingUsed = true;
+                    _selectedPrinter.PropertyChanged -= SelectedPrinter_PropertyChanged;
+                    _selectedPrinter.PropertyChanged += SelectedPrinter_PropertyChanged;
                     _selectedPrinter.RefreshStatus();
                     // The option object belongs to the selected printer, so bindings to it must be
                     // refreshed on every change.
@@ -102,6 +103,18 @@ namespace iPrintLite
                     OnPropertyChanged("StatusMessage");
 
                 }
+                OnPropertyChanged("HasError");
+            }
+        }
+
+        /// <summary>
+        /// The printer's status and options arrive after it was selected.
+        /// </summary>
+        private void SelectedPrinter_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            if (sender == _selectedPrinter)
+            {
+                OnPropertyChanged("StatusMessage");
                 OnPropertyChanged("HasError");
             }
         }
@@ -283,6 +296,8 @@ namespace iPrintLite
 
         internal async void RefreshPrinters()
         {
+            OnPropertyChanged("Authenticated");
+            OnPropertyChanged("Context");
             if (Authenticated)
             {
                 // The semaphore is held across every status refresh so the list cannot be
@@ -305,6 +320,8 @@ namespace iPrintLite
         internal void Logout()
         {
             Controller.UIUserLogout();
+            OnPropertyChanged("Authenticated");
+            OnPropertyChanged("Context");
             SelectedPrinter = null;
         }
 
