@@ -1,0 +1,51 @@
+using System.Linq;
+using iPrint.Print.Ipp;
+using iPrintLite;
+using Xunit;
+
+namespace iPrintLite.Tests
+{
+    public class MainWindowViewModelTests
+    {
+        /// <summary>
+        /// Built as ApplicationController.Run builds it; loading goes on in the background.
+        /// </summary>
+        private static MainConsoleWindowViewModel LoadedViewModel()
+        {
+            var viewModel = new MainConsoleWindowViewModel(new ApplicationController());
+            StandIns.WaitFor(() => viewModel.SelectedPrinter != null && viewModel.SelectedPrinter.IsReady);
+            return viewModel;
+        }
+
+        [Fact]
+        public void InstalledPrintersAreListedBeforeTheAddEntryAndTheFirstIsSelected()
+        {
+            var viewModel = LoadedViewModel();
+
+            Assert.Equal(2, viewModel.Printers.Count);
+            Assert.Equal(StandIns.FrontDesk, ((UIPrinter)viewModel.Printers[0]).PrinterUri);
+            Assert.IsType<AddNewItem>(viewModel.Printers[1]);
+            Assert.Same(viewModel.Printers[0], viewModel.SelectedPrinter);
+            Assert.True(viewModel.SelectedPrinter.LocallyInstalled);
+            Assert.Equal("Ready", viewModel.StatusMessage);
+            Assert.Equal(UIPrintPaperSize.LETTER, viewModel.SelectedPrintOption.PaperSize);
+        }
+
+        [Fact]
+        public void NewPrinterGoesFirstAndAListedOneIsReused()
+        {
+            var viewModel = LoadedViewModel();
+            var controller = viewModel.Controller;
+
+            viewModel.SelectNewPrinter(new UIPrinter(new IPPPrinter(StandIns.DesignStudio), controller));
+            Assert.Equal(StandIns.DesignStudio, viewModel.SelectedPrinter.PrinterUri);
+            Assert.Same(viewModel.Printers[0], viewModel.SelectedPrinter);
+
+            var listed = viewModel.Printers[1];
+            viewModel.SelectNewPrinter(new UIPrinter(new IPPPrinter(StandIns.FrontDesk), controller));
+            Assert.Same(listed, viewModel.SelectedPrinter);
+            Assert.Same(listed, viewModel.Printers[0]);
+            Assert.Equal(3, viewModel.Printers.Count);
+        }
+    }
+}

@@ -1,0 +1,119 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using iPrint;
+using iPrint.Net;
+using iPrint.Print;
+using iPrint.Print.Ipp;
+using iPrintLite;
+using Xunit;
+
+namespace iPrintLite.Tests
+{
+    /// <summary>
+    /// The server and printer jobs, through ApplicationController, against the stand-ins.
+    /// </summary>
+    public class ServerJobTests
+    {
+        private readonly ApplicationController controller = new ApplicationController();
+
+        [Fact]
+        public async Task LoginIsAcceptedOrRefused()
+        {
+            Assert.True(await controller.UIUserLogin(StandIns.Server, "alice", "wonderland"));
+            Assert.True(controller.GetContext().Authenticated);
+
+            Assert.False(await controller.UIUserLogin(StandIns.Server, "alice", "wrong"));
+            Assert.Equal(iStatus.PERMISSION_DENIED, controller.LastStatus.Status);
+            Assert.False(controller.GetContext().Authenticated);
+        }
+
+        [Fact]
+        public async Task ServerListsItsPrintersOrHasNone()
+        {
+            List<IPPPrinter> printers = await controller.GetPrinterListFromServer(StandIns.Server);
+            Assert.Equal(iStatus.SUCCESS, controller.LastStatus.Status);
+            Assert.Equal(new[] { "Front Desk", "Design Studio" }, printers.Select(p => p.PrinterName));
+            Assert.Equal(StandIns.DesignStudio, printers[1].PrinterUri);
+            Assert.Equal("Second floor", printers[1].Location);
+            Assert.Equal(StandIns.Server, printers[1].ServerName);
+
+            Assert.Empty(await controller.GetPrinterListFromServer(StandIns.ServerNotMobileEnabled));
+            Assert.Equal(iStatus.NO_PRINTERS_AT_SERVER, controller.LastStatus.Status);
+            Assert.False(controller.LastStatus.IsSuccess);
+        }
+
+        [Fact]
+        public async Task PrintingOptionsAreCopiedIntoTheUIOption()
+        {
+            UIPrintOption option = new UIPrintOption { PaperSize = UIPrintPaperSize.A3, PageOrientation = UIPrintPageOrientation.Landscape };
+
+            iReturnStatus status = await controller.GetPrintingOption(StandIns.Server, option);
+
+            Assert.True(status.IsSuccess);
+            Assert.Equal(UIPrintPaperSize.LETTER, option.PaperSize);
+            Assert.Equal(UIPrintPageOrientation.Portrait, option.PageOrientation);
+            Assert.Equal(1, option.Copies);
+        }
+
+        [Fact]
+        public async Task RunningPrinterReportsItsState()
+        {
+            IPPPrinter printer = new IPPPrinter(StandIns.FrontDesk);
+
+            iReturnStatus status = await controller.GetPrinterStatus(printer);
+
+            Assert.True(status.IsSuccess);
+            Assert.Contains(printer.State, new[] { IPPPrinter.PRINTER_STATE_IDLE, IPPPrinter.PRINTER_STATE_PROCESSING });
+            Assert.True(printer.IsAcceptingJobs);
+            Assert.NotEmpty(printer.StateReasons);
+        }
+
+        [Fact]
+        public async Task DocumentIsPrintedWithItsOptions()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "iprintlite-test-" + Guid.NewGuid().ToString("N") + ".txt");
+            File.WriteAllText(path, "printed by the test " + path);
+            int sent = 0;
+            controller.GetContext().progressCallBack = percent => sent = percent;
+            IPPPrintJob job = new IPPPrintJob { printDoc = new iPrintFile(path, "text/plain") };
+            job.printOption = new ServerPrintingOptions { Copies = 2, LandscapeMode = true, Duplex = true, Color = true, MediaType = PrintMediaType.LETTER };
+
+            iReturnStatus status = await controller.GetIPPCommunicator().PrintToPrinter(new IPPPrinter(StandIns.DesignStudio), job);
+
+            Assert.True(status.IsSuccess, status.Status + " " + status.ErrorCode);
+            Assert.True(job.JobId > 0);
+            Assert.Equal(100, sent);
+            StandIns.WaitFor(() => Directory.GetFiles(StandIns.Spool(8632), job.JobId + "-*").Length == 1);
+            Assert.Equal(File.ReadAllText(path), File.ReadAllText(Directory.GetFiles(StandIns.Spool(8632), job.JobId + "-*")[0]));
+        }
+
+        [Fact]
+        public async Task PrinterRefusingAnOptionFailsTheJob()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "iprintlite-test-a3.txt");
+            File.WriteAllText(path, "on A3");
+            IPPPrintJob job = new IPPPrintJob { printDoc = new iPrintFile(path, "text/plain") };
+            job.printOption.MediaType = PrintMediaType.A3;
+
+            iReturnStatus status = await controller.GetIPPCommunicator().PrintToPrinter(new IPPPrinter(StandIns.FrontDesk), job);
+
+            Assert.Equal(iStatus.PRINTER_ERROR, status.Status);
+            Assert.Equal(0x040B, status.ErrorCode);
+        }
+
+        [Fact]
+        public async Task UnreachableOrInvalidServerIsReported()
+        {
+            Assert.False(await controller.UIUserLogin("localhost:1", "alice", "wonderland"));
+            Assert.Equal(iStatus.UNREACHABLE, controller.LastStatus.Status);
+
+            Assert.False(await controller.UIUserLogin("no such/server", "alice", "wonderland"));
+            Assert.Equal(iStatus.INVALIDSERVER, controller.LastStatus.Status);
+
+            Assert.Equal(iStatus.UNREACHABLE, (await controller.GetPrinterStatus(new IPPPrinter("ipp://localhost:1/ipp/print"))).Status);
+        }
+    }
+}
