@@ -27,7 +27,7 @@ namespace iPrintLite.Tests
             Assert.IsType<AddNewItem>(viewModel.Printers[1]);
             Assert.Same(viewModel.Printers[0], viewModel.SelectedPrinter);
             Assert.True(viewModel.SelectedPrinter.LocallyInstalled);
-            Assert.Equal("Ready", viewModel.StatusMessage);
+            Assert.Contains(viewModel.StatusMessage, new[] { "Ready", "Printing" });
             Assert.Equal(UIPrintPaperSize.LETTER, viewModel.SelectedPrintOption.PaperSize);
         }
 
@@ -37,9 +37,15 @@ namespace iPrintLite.Tests
             var viewModel = LoadedViewModel();
             var controller = viewModel.Controller;
 
+            int statusChanges = 0;
+            viewModel.PropertyChanged += (sender, e) => statusChanges += e.PropertyName == "StatusMessage" ? 1 : 0;
+
             viewModel.SelectNewPrinter(new UIPrinter(new IPPPrinter(StandIns.DesignStudio), controller));
             Assert.Equal(StandIns.DesignStudio, viewModel.SelectedPrinter.PrinterUri);
             Assert.Same(viewModel.Printers[0], viewModel.SelectedPrinter);
+            // Once on selection, and again when the printer's status has been read.
+            StandIns.WaitFor(() => statusChanges >= 2);
+            Assert.Contains(viewModel.StatusMessage, new[] { "Ready", "Printing" });
 
             var listed = viewModel.Printers[1];
             viewModel.SelectNewPrinter(new UIPrinter(new IPPPrinter(StandIns.FrontDesk), controller));

@@ -86,8 +86,9 @@ namespace iPrintLite.Tests
             Assert.True(status.IsSuccess, status.Status + " " + status.ErrorCode);
             Assert.True(job.JobId > 0);
             Assert.Equal(100, sent);
-            StandIns.WaitFor(() => Directory.GetFiles(StandIns.Spool(8632), job.JobId + "-*").Length == 1);
-            Assert.Equal(File.ReadAllText(path), File.ReadAllText(Directory.GetFiles(StandIns.Spool(8632), job.JobId + "-*")[0]));
+            string spooled = job.JobId + "-" + Path.GetFileNameWithoutExtension(path) + "*";
+            StandIns.WaitFor(() => Directory.GetFiles(StandIns.Spool(8632), spooled).Length == 1);
+            Assert.Equal(File.ReadAllText(path), File.ReadAllText(Directory.GetFiles(StandIns.Spool(8632), spooled)[0]));
         }
 
         [Fact]
