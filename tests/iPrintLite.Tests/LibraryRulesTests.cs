@@ -2,7 +2,6 @@ using System;
 using iPrint.Localization;
 using iPrint.Net;
 using iPrint.Print;
-using iPrintLite;
 using Xunit;
 
 namespace iPrintLite.Tests

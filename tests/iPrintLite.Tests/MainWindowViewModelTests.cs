@@ -1,6 +1,4 @@
-using System.Linq;
 using iPrint.Print.Ipp;
-using iPrintLite;
 using Xunit;
 
 namespace iPrintLite.Tests

@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using iPrint;
-using iPrintLite;
 using Xunit;
 
 namespace iPrintLite.Tests

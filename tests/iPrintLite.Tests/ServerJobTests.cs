@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using iPrint;
 using iPrint.Net;
 using iPrint.Print;
 using iPrint.Print.Ipp;
-using iPrintLite;
 using Xunit;
 
 namespace iPrintLite.Tests
