@@ -22,6 +22,7 @@ namespace iPrintLite.Tests
 
             Assert.Equal(2, viewModel.Printers.Count);
             Assert.Equal(StandIns.FrontDesk, ((UIPrinter)viewModel.Printers[0]).PrinterUri);
+            Assert.Equal("FrontDesk", ((UIPrinter)viewModel.Printers[0]).PrinterName);
             Assert.IsType<AddNewItem>(viewModel.Printers[1]);
             Assert.Same(viewModel.Printers[0], viewModel.SelectedPrinter);
             Assert.True(viewModel.SelectedPrinter.LocallyInstalled);

@@ -72,21 +72,36 @@ namespace iPrintLite.Tests
         [Fact]
         public async Task DocumentIsPrintedWithItsOptions()
         {
-            string path = Path.Combine(Path.GetTempPath(), "iprintlite-test-" + Guid.NewGuid().ToString("N") + ".txt");
-            File.WriteAllText(path, "printed by the test " + path);
             int sent = 0;
             controller.GetContext().progressCallBack = percent => sent = percent;
-            IPPPrintJob job = new IPPPrintJob { printDoc = new iPrintFile(path, "text/plain") };
-            job.printOption = new ServerPrintingOptions { Copies = 2, LandscapeMode = true, Duplex = true, Color = true, MediaType = PrintMediaType.LETTER };
+            // The second goes right after the first, while the printer is still busy with it.
+            var printed = new List<IPPPrintJob>();
+            foreach (string path in new[] { TestDocument(), TestDocument() })
+            {
+                IPPPrintJob job = new IPPPrintJob { printDoc = new iPrintFile(path, "text/plain") };
+                job.printOption = new ServerPrintingOptions { Copies = 2, LandscapeMode = true, Duplex = true, Color = true, MediaType = PrintMediaType.LETTER };
+                sent = 0;
 
-            iReturnStatus status = await controller.GetIPPCommunicator().PrintToPrinter(new IPPPrinter(StandIns.DesignStudio), job);
+                iReturnStatus status = await controller.GetIPPCommunicator().PrintToPrinter(new IPPPrinter(StandIns.DesignStudio), job);
 
-            Assert.True(status.IsSuccess, status.Status + " " + status.ErrorCode);
-            Assert.True(job.JobId > 0);
-            Assert.Equal(100, sent);
-            string spooled = job.JobId + "-" + Path.GetFileNameWithoutExtension(path) + "*";
-            StandIns.WaitFor(() => Directory.GetFiles(StandIns.Spool(8632), spooled).Length == 1);
-            Assert.Equal(File.ReadAllText(path), File.ReadAllText(Directory.GetFiles(StandIns.Spool(8632), spooled)[0]));
+                Assert.True(status.IsSuccess, status.Status + " " + status.ErrorCode);
+                Assert.True(job.JobId > 0);
+                Assert.Equal(100, sent);
+                printed.Add(job);
+            }
+            foreach (IPPPrintJob job in printed)
+            {
+                string spooled = job.JobId + "-" + Path.GetFileNameWithoutExtension(job.printDoc.FullPath) + "*";
+                StandIns.WaitFor(() => Directory.GetFiles(StandIns.Spool(8632), spooled).Length == 1);
+                Assert.Equal(File.ReadAllText(job.printDoc.FullPath), File.ReadAllText(Directory.GetFiles(StandIns.Spool(8632), spooled)[0]));
+            }
+        }
+
+        private static string TestDocument()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "iprintlite-test-" + Guid.NewGuid().ToString("N") + ".txt");
+            File.WriteAllText(path, "printed by the test " + path);
+            return path;
         }
 
         [Fact]

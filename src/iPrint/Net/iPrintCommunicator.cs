@@ -28,6 +28,11 @@ namespace iPrint.Net
             "iso_b5_176x250mm", "na_legal_8.5x14in", "na_letter_8.5x11in", "na_ledger_11x17in"
         };
 
+        /// <summary>
+        /// The IPP status server-error-busy: the printer takes the job later.
+        /// </summary>
+        private const int ServerErrorBusy = 0x0507;
+
         private static readonly HttpClient httpClient = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
         private readonly iPrintContext context;
 
@@ -77,7 +82,7 @@ namespace iPrint.Net
         public async Task<iReturnStatus> IPPGetPrinterStatusAsync(IPPPrinter printer)
         {
             IppMessage request = new IppMessage(IppMessage.OperationGetPrinterAttributes, printer.PrinterUri);
-            request.Add(IppMessage.TagKeyword, "requested-attributes", "printer-state", "printer-state-reasons", "printer-is-accepting-jobs");
+            request.Add(IppMessage.TagKeyword, "requested-attributes", "printer-state", "printer-state-reasons", "printer-is-accepting-jobs", "printer-name");
             return await IPPSend(printer, new ByteArrayContent(request.ToArray()), answer =>
             {
                 printer.State = answer.Get("printer-state", 0);
@@ -85,11 +90,13 @@ namespace iPrint.Net
                     ? answer.Attributes["printer-state-reasons"].ConvertAll(value => value.ToString()).ToArray()
                     : new string[0];
                 printer.IsAcceptingJobs = answer.Get("printer-is-accepting-jobs", false);
+                printer.NameFromPrinter = answer.Get("printer-name", (string)null);
             });
         }
 
         /// <summary>
         /// Sends the document with Print-Job, reporting the share sent to context.progressCallBack.
+        /// A printer busy with another job is asked again each second, for up to a minute.
         /// </summary>
         public async Task<iReturnStatus> PrintToPrinter(IPPPrinter printer, IPPPrintJob job)
         {
@@ -106,10 +113,21 @@ namespace iPrint.Net
             request.Add(IppMessage.TagKeyword, "sides", options.Duplex ? "two-sided-long-edge" : "one-sided");
             request.Add(IppMessage.TagKeyword, "print-color-mode", options.Color ? "color" : "monochrome");
 
+            byte[] header = request.ToArray();
+            DateTime giveUp = DateTime.Now.AddMinutes(1);
             using (FileStream document = File.OpenRead(job.printDoc.FullPath))
             {
-                HttpContent content = new DocumentContent(request.ToArray(), document, context.progressCallBack);
-                return await IPPSend(printer, content, answer => job.JobId = answer.Get("job-id", 0));
+                while (true)
+                {
+                    document.Position = 0;
+                    HttpContent content = new DocumentContent(header, document, context.progressCallBack);
+                    iReturnStatus status = await IPPSend(printer, content, answer => job.JobId = answer.Get("job-id", 0));
+                    if (status.Status != iStatus.PRINTER_ERROR || status.ErrorCode != ServerErrorBusy || DateTime.Now >= giveUp)
+                    {
+                        return status;
+                    }
+                    await Task.Delay(1000);
+                }
             }
         }
 

@@ -35,7 +35,8 @@ namespace iPrint.Print.Ipp
         }
 
         /// <summary>
-        /// Falls back to the last part of the URI's path when the server gave no name.
+        /// Falls back to the name the printer gave itself, then to the last part of the URI's path,
+        /// when the server gave no name.
         /// </summary>
         public string PrinterName
         {
@@ -45,11 +46,20 @@ namespace iPrint.Print.Ipp
                 {
                     return _printerName;
                 }
+                if (!String.IsNullOrEmpty(NameFromPrinter))
+                {
+                    return NameFromPrinter;
+                }
                 Uri uri;
                 return Uri.TryCreate(PrinterUri, UriKind.Absolute, out uri) ? uri.Segments[uri.Segments.Length - 1].Trim('/') : PrinterUri;
             }
             set { _printerName = value; }
         }
+
+        /// <summary>
+        /// printer-name, as Get-Printer-Attributes last returned it.
+        /// </summary>
+        public string NameFromPrinter { get; set; }
 
         public string Description { get; set; }
         public string Location { get; set; }
