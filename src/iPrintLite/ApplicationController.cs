@@ -61,8 +61,7 @@ namespace iPrintLite
 
         internal void Run()
         {
-            // Any exception while parsing or opening the window is swallowed, and no window is
-            // shown.
+            // Any exception while parsing or opening the window is logged, and the app closes.
             try
             {
                 if (ParseCommandLineArguments())
@@ -77,7 +76,11 @@ namespace iPrintLite
                     Application.Current.Shutdown();
                 }
             }
-            catch (Exception) { }
+            catch (Exception e)
+            {
+                Logger.Error(e, "Run() : Exception occurred.");
+                Application.Current.Shutdown();
+            }
         }
 
         internal bool ParseCommandLineArguments()
@@ -259,7 +262,7 @@ namespace iPrintLite
                 Logger.Debug("GetLocalCachedPrinterList() : Loading locally cached printers list.");
                 // CreateSubKey opens the per-user key and creates it if it is absent, so the first
                 // run reads from an empty key.
-                RegistryKey registryKey = Registry.CurrentUser.CreateSubKey(sRegKeyPrintLiteRoot);
+                using RegistryKey registryKey = Registry.CurrentUser.CreateSubKey(sRegKeyPrintLiteRoot);
                 // A missing or non-multi-string value gives null here. The loop then throws, the
                 // catch logs it, and the method returns an empty list.
                 String[] printerArray = registryKey.GetValue(sRegNamePrinterList) as String[];
@@ -308,7 +311,7 @@ namespace iPrintLite
                 }
 
                 string[] printerArray = nativePrinterList.ToArray();
-                RegistryKey registryKey = Registry.CurrentUser.CreateSubKey(sRegKeyPrintLiteRoot);
+                using RegistryKey registryKey = Registry.CurrentUser.CreateSubKey(sRegKeyPrintLiteRoot);
                 // A string[] is stored as a multi-string value and replaces the previous list
                 // entirely. An empty array clears the stored printers.
                 registryKey.SetValue(sRegNamePrinterList, printerArray);
@@ -326,7 +329,7 @@ namespace iPrintLite
             try
             {
                 Logger.Debug("GetCachedServerList() : Getting cached server list.");
-                RegistryKey registryKey = Registry.CurrentUser.CreateSubKey(sRegKeyPrintLiteRoot);
+                using RegistryKey registryKey = Registry.CurrentUser.CreateSubKey(sRegKeyPrintLiteRoot);
                 // With no stored list, or a value that is not a multi-string, the cast gives null.
                 // The loop then throws, the catch logs it, and only the installed-printer servers
                 // are returned.
@@ -380,7 +383,7 @@ namespace iPrintLite
                 }
 
                 string[] serverArray = serverList.ToArray();
-                RegistryKey registryKey = Registry.CurrentUser.CreateSubKey(sRegKeyPrintLiteRoot);
+                using RegistryKey registryKey = Registry.CurrentUser.CreateSubKey(sRegKeyPrintLiteRoot);
                 registryKey.SetValue(sRegNameServerList, serverArray);
                 Logger.Info("SaveServerListToCache() : Server cache updated.");
             }
@@ -442,8 +445,9 @@ namespace iPrintLite
             // Get printer's printing option from the server
             ServerPrintingOptions iPrintServerPrintOptions = null;
 
-            // Options are cached per exact host string for the life of this controller. Two
-            // spellings of the same server are fetched and cached separately.
+            // Options a server sent are cached per exact host string for the life of this
+            // controller; a failed request is made again next time. Two spellings of the same
+            // server are fetched and cached separately.
             if (mapServerPrintingOptions != null && mapServerPrintingOptions.ContainsKey(hostAddressOrName))
             {
                 iPrintServerPrintOptions = mapServerPrintingOptions[hostAddressOrName];
@@ -456,8 +460,11 @@ namespace iPrintLite
                 LastStatus = await iPrint_communicator.RESTGetPrintingOptions(hostAddressOrName, iPrintServerPrintOptions);
                 Logger.Debug("GetPrintingOption() : Recieved printing options from server - {0}", hostAddressOrName);
 
-                mapServerPrintingOptions.Add(hostAddressOrName, iPrintServerPrintOptions);
-                Logger.Debug("GetPrintingOption() : Added the printing options to cache (mapServerPrintingOptions).");
+                if (LastStatus.Result == iResult.SUCCESS)
+                {
+                    mapServerPrintingOptions[hostAddressOrName] = iPrintServerPrintOptions;
+                    Logger.Debug("GetPrintingOption() : Added the printing options to cache (mapServerPrintingOptions).");
+                }
             }
 
             
@@ -514,6 +521,7 @@ namespace iPrintLite
                 else
                 {
                     Logger.Error("PrintJob() : Invalid print document. Document: {0}", printDoc.DocumentName);
+                    LastStatus = new iReturnStatus();
                     LastStatus.SetStatus(iStatus.DOCUMENT_ERROR);
                 }
 
@@ -595,17 +603,20 @@ namespace iPrintLite
                 else
                 {
                     Logger.Error("PrintJob() : Invalid print document. Document: {0}", printDoc.DocumentName);
+                    LastStatus = new iReturnStatus();
                     LastStatus.SetStatus(iStatus.DOCUMENT_ERROR);
                 }
             }
             catch (UnauthorizedAccessException e)
             {
                 Logger.Error(e, "PrintJob() : UnauthorizedAccessException occured. Document: {0}", printDoc.DocumentName);
+                LastStatus = new iReturnStatus();
                 LastStatus.SetStatus(iStatus.PERMISSION_DENIED);
             }
             catch (Exception e)
             {
                 Logger.Error(e, "PrintJob() : Failed to print document. Document: {0}", printDoc.DocumentName);
+                LastStatus = new iReturnStatus();
                 LastStatus.SetStatus(iStatus.WARNING);
             }
 

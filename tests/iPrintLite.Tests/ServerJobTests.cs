@@ -128,6 +128,11 @@ namespace iPrintLite.Tests
             Assert.Equal(iStatus.INVALIDSERVER, controller.LastStatus.Status);
 
             Assert.Equal(iStatus.UNREACHABLE, (await controller.GetPrinterStatus(new IPPPrinter("ipp://localhost:1/ipp/print"))).Status);
+
+            // A failed options request is not kept: asked again, the server is asked again.
+            UIPrintOption option = new UIPrintOption();
+            Assert.Equal(iStatus.UNREACHABLE, (await controller.GetPrintingOption("localhost:1", option)).Status);
+            Assert.Equal(iStatus.UNREACHABLE, (await controller.GetPrintingOption("localhost:1", option)).Status);
         }
     }
 }
