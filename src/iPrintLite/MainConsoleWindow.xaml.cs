@@ -97,12 +97,16 @@ namespace iPrintLite
                     _selectedPrinter.PropertyChanged -= SelectedPrinter_PropertyChanged;
                     _selectedPrinter.PropertyChanged += SelectedPrinter_PropertyChanged;
                     _selectedPrinter.RefreshStatus();
-                    // The option object belongs to the selected printer, so bindings to it must be
-                    // refreshed on every change.
-                    OnPropertyChanged("SelectedPrintOption");
                     OnPropertyChanged("StatusMessage");
 
                 }
+                else
+                {
+                    StatusMessage = "";
+                }
+                // The option object belongs to the selected printer, so bindings to it must be
+                // refreshed on every change.
+                OnPropertyChanged("SelectedPrintOption");
                 OnPropertyChanged("HasError");
             }
         }
@@ -301,9 +305,9 @@ namespace iPrintLite
             if (Authenticated)
             {
                 // The semaphore is held across every status refresh so the list cannot be
-                // reordered in between.
+                // reordered in between. A copy is walked, since a printer can be added meanwhile.
                 await semaphoreSlim.WaitAsync();
-                foreach (var printer in Printers)
+                foreach (var printer in Printers.ToList())
                 {
                     if (printer is UIPrinter)
                     {

@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using iPrint.Print.Ipp;
 using Xunit;
 
@@ -51,6 +52,27 @@ namespace iPrintLite.Tests
             Assert.Same(listed, viewModel.SelectedPrinter);
             Assert.Same(listed, viewModel.Printers[0]);
             Assert.Equal(3, viewModel.Printers.Count);
+        }
+
+        [Fact]
+        public async Task RefreshAfterLoginGoesOnWhileAPrinterIsAdded()
+        {
+            var viewModel = LoadedViewModel();
+            Assert.True(await viewModel.Controller.UIUserLogin(StandIns.Server, "alice", "wonderland"));
+
+            // The printer is added while the refresh is still going through the list.
+            viewModel.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == "StatusMessage" && viewModel.Printers.Count == 2)
+                    viewModel.SelectNewPrinter(new UIPrinter(new IPPPrinter(StandIns.DesignStudio), viewModel.Controller));
+            };
+            viewModel.RefreshPrinters();
+            StandIns.WaitFor(() => viewModel.Printers.Count == 3);
+
+            // The move waits until the refresh has gone through the list.
+            var frontDesk = (UIPrinter)viewModel.Printers[1];
+            viewModel.PostPrinterSelection(frontDesk);
+            StandIns.WaitFor(() => viewModel.Printers[0] == frontDesk);
         }
     }
 }
