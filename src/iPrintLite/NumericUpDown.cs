@@ -199,10 +199,13 @@ namespace iPrintLite
 
                 w2 = w2.Insert(tbx.CaretIndex, text);
 
-                // The check applies to the partial text. With Minimum 5, typing "1" into an empty
-                // box is refused. A result beyond the Int32 range makes Convert.ToInt32 throw.
-                if (Convert.ToInt32(w2) < Minimum) result = false;
-                if (Convert.ToInt32(w2) > Maximum) result = false;
+                // The check applies to the partial text. Text below Minimum is refused only when no
+                // further digit can bring it into range: when it is 0, or one more digit would pass
+                // Maximum. With Minimum 5 and Maximum 20, "1" may become "12". Text beyond the
+                // Int32 range is refused.
+                int value;
+                if (!Int32.TryParse(w2, out value) || value > Maximum) result = false;
+                else if (value < Minimum && (value == 0 || (long)value * 10 > Maximum)) result = false;
             }
             return result;
         }
