@@ -15,7 +15,8 @@ namespace iPrint.Net
 {
     /// <summary>
     /// Talks to a print server's REST interface at http://{server}/api/ (JSON), and to its printers
-    /// over IPP. Every call returns its outcome as an iReturnStatus and does not throw.
+    /// over IPP. Every call returns its outcome as an iReturnStatus and does not throw, except that
+    /// PrintToPrinter throws when the document cannot be opened.
     /// </summary>
     public class iPrintCommunicator
     {
