@@ -190,21 +190,20 @@ namespace iPrintLite
             {
                 // Builds the text as it would read after the input, with any selection replaced.
                 String whole = tbx.Text;
-                String w2 = "";
-                w2 = whole;
+                String newText = whole;
                 if (!String.IsNullOrEmpty(tbx.SelectedText))
                 {
-                    w2 = whole.Remove(tbx.SelectionStart, tbx.SelectionLength);
+                    newText = whole.Remove(tbx.SelectionStart, tbx.SelectionLength);
                 }
 
-                w2 = w2.Insert(tbx.CaretIndex, text);
+                newText = newText.Insert(tbx.CaretIndex, text);
 
                 // The check applies to the partial text. Text below Minimum is refused only when no
                 // further digit can bring it into range: when it is 0, or one more digit would pass
                 // Maximum. With Minimum 5 and Maximum 20, "1" may become "12". Text beyond the
                 // Int32 range is refused.
                 int value;
-                if (!Int32.TryParse(w2, out value) || value > Maximum) result = false;
+                if (!Int32.TryParse(newText, out value) || value > Maximum) result = false;
                 else if (value < Minimum && (value == 0 || (long)value * 10 > Maximum)) result = false;
             }
             return result;
