@@ -584,7 +584,7 @@ namespace iPrintLite
                                                                                 printDoc.DocumentName, nDocSize, TrayJobStateEnum.TRAY_JOB_STATE_SUBMITTED);
                         // A nonzero result from the tray registration is not treated as an error.
                         // The job still counts as submitted.
-                        if (nTrayRegRes == 0)
+                        if (nTrayRegRes == iPrintClientAccess.N_SUCCESS)
                         {
                             Logger.Debug("PrintJob() : Print job (jobId: {0}) registered to tray icon", ippPrintJob.JobId);
                         }
