@@ -107,9 +107,7 @@ namespace iPrintLite.Tests
         [Fact]
         public async Task PrinterRefusingAnOptionFailsTheJob()
         {
-            string path = Path.Combine(Path.GetTempPath(), "iprintlite-test-a3.txt");
-            File.WriteAllText(path, "on A3");
-            IPPPrintJob job = new IPPPrintJob { printDoc = new iPrintFile(path, "text/plain") };
+            IPPPrintJob job = new IPPPrintJob { printDoc = new iPrintFile(TestDocument(), "text/plain") };
             job.printOption.MediaType = PrintMediaType.A3;
 
             iReturnStatus status = await controller.GetIPPCommunicator().PrintToPrinter(new IPPPrinter(StandIns.FrontDesk), job);
